@@ -207,7 +207,7 @@ namespace Torritix.SupportAssist.Client.DriverProcessor
         /// <returns>True if the scan can continue</returns>
         public bool PrecheckForScan(ICentralDataStore centralDataStore, IAgent agent, EServiceType serviceType)
         {
-            bool _canContinueScan = true;
+            bool canContinueScan = true;
             List<StateInfo> appState = centralDataStore.GetCurrentAppStateAsync().GetAsyncResult(false);
 
             if (appState.Any(item => item.CurrentOwner == EScanSource.INTERNAL))
@@ -215,7 +215,7 @@ namespace Torritix.SupportAssist.Client.DriverProcessor
                 PrecheckForScanInternal(appState, agent, serviceType);
             }
 
-            return _canContinueScan;
+            return canContinueScan;
         }
 
         /// <summary>
@@ -311,10 +311,10 @@ namespace Torritix.SupportAssist.Client.DriverProcessor
                 {                    
                     _requestedDrivers=DriverInstallList;
                 }
-                foreach (DriverFile _reqDrv in _requestedDrivers)
+                foreach (DriverFile requestedDriver in _requestedDrivers)
                 {
                     DriverScanDetails drvDetail = driverScanDetails
-                            .FirstOrDefault(x => x.DriverId == _reqDrv.DriverID);
+                            .FirstOrDefault(x => x.DriverId == requestedDriver.DriverID);
                     Logger.Info($"Adding file progress for driver id {drvDetail?.RecordID} ");
                     double fileSize = Convert.ToDouble(drvDetail.DriverSize, CultureInfo.InvariantCulture);
                     FileProgress fileProgress = new FileProgress()
