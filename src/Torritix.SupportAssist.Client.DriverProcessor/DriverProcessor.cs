@@ -194,8 +194,7 @@ namespace Torritix.SupportAssist.Client.DriverProcessor
         public List<DriverScanDetails> GetDriverDetailsList(ICentralDataStore centralDataStore)
         {
             Logger.Info("Getting driver last scan list");
-            List<DriverScanDetails> driverScanDetailsList = centralDataStore.GetLastScanDriverDetailsAsync().ConfigureAwait(false).GetAwaiter().GetResult();
-            return driverScanDetailsList;
+            return centralDataStore.GetLastScanDriverDetailsAsync().ConfigureAwait(false).GetAwaiter().GetResult();
         }
 
         /// <summary>
