@@ -30,28 +30,28 @@ namespace Torritix.SupportAssist.Client.DriverProcessor.Example
             IDriverProcessor processor = new DriverProcessor(resolver);
             var fromUi = new RequestDetails { RequestId = "ui-1", ScanSource = EScanSource.UI };
 
-            Console.WriteLine($"1. CanProcessRequest(SCAN): {processor.CanProcessRequest(store, EDriverOperationCategory.SCAN)}");
-            Console.WriteLine($"   TriggerScan from the UI: {processor.TriggerScan(fromUi, store, driverManager, true, new Uri("http://localhost/dsm"), "example.local")}");
-            Console.WriteLine($"   CanProcessRequest(DOWNLOAD_INSTALL) while the scan runs: {processor.CanProcessRequest(store, EDriverOperationCategory.DOWNLOAD_INSTALL)}");
+            Console.WriteLine($"CanProcessRequest(SCAN): {processor.CanProcessRequest(store, EDriverOperationCategory.SCAN)}");
+            Console.WriteLine($"TriggerScan from the UI: {processor.TriggerScan(fromUi, store, driverManager, true, new Uri("http://localhost/dsm"), "example.local")}");
+            Console.WriteLine($"CanProcessRequest(DOWNLOAD_INSTALL) while the scan runs: {processor.CanProcessRequest(store, EDriverOperationCategory.DOWNLOAD_INSTALL)}");
             HandlerUtilities.JobDetailsInProgress.TryRemove(EApiMessageId.TRIGGER_DRIVERS_SCAN_RESP, out _);
-            Console.WriteLine($"   CanProcessRequest(DOWNLOAD_INSTALL) after the scan's job ended: {processor.CanProcessRequest(store, EDriverOperationCategory.DOWNLOAD_INSTALL)}");
+            Console.WriteLine($"CanProcessRequest(DOWNLOAD_INSTALL) after the scan's job ended: {processor.CanProcessRequest(store, EDriverOperationCategory.DOWNLOAD_INSTALL)}");
 
-            Console.WriteLine($"2. GetDriverDetailsList: {string.Join(", ", processor.GetDriverDetailsList(store).Select(driver => driver.DriverId + " " + driver.DriverTitle))}");
+            Console.WriteLine($"GetDriverDetailsList: {string.Join(", ", processor.GetDriverDetailsList(store).Select(driver => driver.DriverId + " " + driver.DriverTitle))}");
             var uiChoice = new DriverInstallRequestParams { RequestDetails = fromUi, DriverInstallData = "[{\"DriverID\":\"D1\"},{\"DriverID\":\"D3\"}]" };
-            Console.WriteLine($"   DownloadInstall from the UI: {processor.DownloadInstall(uiChoice, store, driverManager)}");
+            Console.WriteLine($"DownloadInstall from the UI: {processor.DownloadInstall(uiChoice, store, driverManager)}");
             var apiChoice = new DriverInstallRequestParams { RequestDetails = new RequestDetails { RequestId = "api-1", ScanSource = EScanSource.HTTPAPIREQUEST }, DriverInstallData = "PLUGIN-B" };
-            Console.WriteLine($"   DownloadInstall from the HTTP API: {processor.DownloadInstall(apiChoice, store, driverManager)}");
+            Console.WriteLine($"DownloadInstall from the HTTP API: {processor.DownloadInstall(apiChoice, store, driverManager)}");
             foreach (FileProgress progress in processor.GetFileProgresses(store.LastScanDrivers))
             {
-                Console.WriteLine($"   GetFileProgresses: {progress.DriverId} {progress.FileName} {progress.TotalFileSize} MB {progress.Status}");
+                Console.WriteLine($"GetFileProgresses: {progress.DriverId} {progress.FileName} {progress.TotalFileSize} MB {progress.Status}");
             }
 
             var unknownChoice = new DriverInstallRequestParams { RequestDetails = fromUi, DriverInstallData = "[{\"DriverID\":\"D9\"}]" };
-            Console.WriteLine($"3. DownloadInstall of a driver that the last scan lacks: {processor.DownloadInstall(unknownChoice, store, driverManager)}");
+            Console.WriteLine($"DownloadInstall of a driver that the last scan lacks: {processor.DownloadInstall(unknownChoice, store, driverManager)}");
 
             store.AppStates.Add(new StateInfo { CurrentOwner = EScanSource.INTERNAL, OperationType = EOperationType.INTERNALHWSCAN, Context = ELaunchContext.AUTOSCAN });
             HandlerUtilities.JobDetailsInProgress[EApiMessageId.LAUNCH_INTERNAL_HW_SCAN_RESP] = "hw-autoscan-1";
-            Console.WriteLine($"4. PrecheckForScan while an internal hardware autoscan runs: {processor.PrecheckForScan(store, new ExampleAgent(), default)}");
+            Console.WriteLine($"PrecheckForScan while an internal hardware autoscan runs: {processor.PrecheckForScan(store, new ExampleAgent(), default)}");
         }
     }
 }
